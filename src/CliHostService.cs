@@ -79,7 +79,7 @@ if(args.Length==1&&args[0]=="--self-test"){byte[] sample=Encoding.UTF8.GetBytes(
 if(args.Length==1&&args[0]=="--paths"){Console.WriteLine(HostCommon.Json.Serialize(HostCommon.Obj("dataDir",HostCommon.DataDir,"service",HostCommon.ServiceName)));return 0;}
 // Lets the agent confirm it is running as LocalSystem (S-1-5-18), which only the service account
 // satisfies. Checked before the administrator gate.
-if(args.Length==1&&args[0]=="--service-check"){if(System.Security.Principal.WindowsIdentity.GetCurrent().User.Value!="S-1-5-18")throw new Exception("The agent must run in its Windows service.");Console.WriteLine("ok");return 0;}
+if(args.Length==1&&args[0]=="--service-check"){if(WindowsIdentity.GetCurrent().User.Value!="S-1-5-18")throw new Exception("The agent must run in its Windows service.");Console.WriteLine("ok");return 0;}
 if(!HostCommon.Administrator())throw new Exception("An Administrator terminal is required.");
 if(args.Length==1&&args[0]=="--configured"){var config=Read();Console.WriteLine(config.ContainsKey("credentials")?"true":"false");return 0;}
 if(args.Length==1&&args[0]=="--prepare"){HostCommon.SecureDirectory();return 0;}
@@ -131,10 +131,10 @@ internal static void Save(Dictionary<string,object> value){SecureDirectory();byt
 /// throwing.
 /// </summary>
 internal static Dictionary<string,object> Load(){try{string file=Path.Combine(DataDir,"host.bin");string owner=File.GetAccessControl(file).GetOwner(typeof(SecurityIdentifier)).Value;if((File.GetAttributes(file)&FileAttributes.ReparsePoint)!=0||!TrustedOwner(owner))return null;return Json.Deserialize<Dictionary<string,object>>(Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(File.ReadAllBytes(file),null,System.Security.Cryptography.DataProtectionScope.LocalMachine)));}catch{return null;}}
-internal static bool Administrator(){return new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent()).IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);}
+internal static bool Administrator(){return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);}
 /// <summary>
 /// A missing service raises InvalidOperationException, which is ignored, so stopping is idempotent.
 /// The 25-second wait throws a timeout if the service does not stop.
 /// </summary>
-internal static void StopService(){try{using(var controller=new System.ServiceProcess.ServiceController(ServiceName)){if(controller.Status!=System.ServiceProcess.ServiceControllerStatus.Stopped){controller.Stop();controller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped,TimeSpan.FromSeconds(25));}}}catch(InvalidOperationException){}}
+internal static void StopService(){try{using(var controller=new ServiceController(ServiceName)){if(controller.Status!=ServiceControllerStatus.Stopped){controller.Stop();controller.WaitForStatus(ServiceControllerStatus.Stopped,TimeSpan.FromSeconds(25));}}}catch(InvalidOperationException){}}
 }
